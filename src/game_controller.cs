@@ -80,7 +80,7 @@ public class game_controller : MonoBehaviour
         cards = new List<cardBehavior> ();
 
         for (int i = 0; i < card_ids.Count; i++) {
-            cardBehavior new_card = Instantiate (cardPrefab) as cardBehavior;
+            cardBehavior new_card = Instantiate (cardPrefab);
             new_card.shape_image = cardImages [card_ids [i]];
             cards.Add (new_card);
         }
