@@ -1,5 +1,5 @@
-// The menu and the game, played through the host's scenes and the stand-in's frame loop. UIState's count and the
-// scene are static, so the tests stay in this one class and run one at a time.
+// The menu and the game, played through the host's scenes and the stand-in's frame loop. UIState's
+// count and the scene are static, so the tests stay in this one class and run one at a time.
 using System.Diagnostics;
 using System.Linq;
 using System.Text.RegularExpressions;
